@@ -1,0 +1,17 @@
+namespace Lanvelio.Services.Identity
+{
+    /// <summary>
+    /// Holds no state or behaviour. The constructor does nothing.
+    /// </summary>
+    public class IdentityService
+    {
+
+        #region Constructor
+
+        public IdentityService()
+        {
+        }
+
+        #endregion
+    }
+}
