@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Akavache;
 
-using Lanvelio.Entities;
 using Lanvelio.Services;
 using Lanvelio.Views;
 using Lanvelio.ViewModels.Base;

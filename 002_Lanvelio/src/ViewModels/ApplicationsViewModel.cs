@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using ZXing.Net.Mobile.Forms;
 using Lanvelio.Views;
-using Lanvelio.Models.Login;
 using Lanvelio.Models.Layout;
 
 namespace Lanvelio.ViewModels

@@ -23,6 +23,7 @@ namespace Lanvelio.ViewModels
         private ObservableCollection<PatientAddress> addresses;
         private PatientAddress address;
         private PatientInfo patientInfo;
+        private ObservableCollection<CareItem> caresToSend;
 
         public ObservableCollection<Patient> Patients
         {
@@ -81,7 +82,21 @@ namespace Lanvelio.ViewModels
             }
         }
 
+        /// <summary>
+        /// The cares in the cache, as read by the last load.
+        /// </summary>
+        public ObservableCollection<CareItem> CaresToSend
+        {
+            get { return caresToSend; }
+            set
+            {
+                caresToSend = value;
+                RaisePropertyChanged(() => CaresToSend);
+            }
+        }
+
         public ICommand ConfirmPatientCommand => new Command(async () => await ConfirmPatientAsync());
+        public ICommand BackToApplicationCommand => new Command(async () => await BackToApplicationAsync());
 
         public PatientListViewModel()
         {
@@ -130,6 +145,13 @@ namespace Lanvelio.ViewModels
             {
                 Messaggio = $"Non sono presenti prestazioni salvate offline da spedire";
             }
+        }
+
+        private async Task BackToApplicationAsync()
+        {
+            IsBusy = true;
+            await NavigationService.NavigateToAsync<ApplicationsViewModel>(null, NavigationType.NavigationPage);
+            IsBusy = false;
         }
 
         private async Task ConfirmPatientAsync()

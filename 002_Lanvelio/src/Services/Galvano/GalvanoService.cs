@@ -13,7 +13,6 @@ using Lanvelio.Models.Patients;
 using Lanvelio.Models.Form;
 using System.Net.Http.Headers;
 using System.Text;
-using Lanvelio.Utilities;
 using Xamarin.Essentials;
 using Lanvelio.Services.Connectivity;
 

@@ -2,14 +2,14 @@ using Plugin.DeviceOrientation;
 using Plugin.DeviceOrientation.Abstractions;
 using Xamarin.Forms;
 
-namespace Lanvelio.ViewModels
+namespace Lanvelio.Views
 {
     /// <summary>
     /// Master-detail page whose side-menu mode follows device orientation.
     /// </summary>
-    public class MasterDetailViewModel : MasterDetailPage
+    public class MasterDetailView : MasterDetailPage
     {
-        public MasterDetailViewModel()
+        public MasterDetailView()
         {
             ImpostaLayout();
 

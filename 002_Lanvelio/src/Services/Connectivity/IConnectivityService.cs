@@ -1,0 +1,11 @@
+using Lanvelio.Models.Connectivity;
+
+namespace Lanvelio.Services.Connectivity
+{
+    public interface IConnectivityService
+    {
+        ConnectivityInfo GetPathConnectivityIcon();
+
+        bool IsConnected();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Lanvelio.Services.Settings
+{
+    public interface ISettingsService
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lanvelio.Services.Settings
+{
+    /// <summary>
+    /// Holds no settings yet; the navigation service receives it.
+    /// </summary>
+    public class SettingsService : ISettingsService
+    {
+    }
+}

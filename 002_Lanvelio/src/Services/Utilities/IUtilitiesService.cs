@@ -1,0 +1,7 @@
+namespace Lanvelio.Services.Utilities
+{
+    public interface IUtilitiesService
+    {
+        string GetSourceImage(string path);
+    }
+}
