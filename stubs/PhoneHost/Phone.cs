@@ -52,6 +52,7 @@ namespace PhoneHost
                 Device.SetIdiom(TargetIdiom.Tablet);
                 DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             }
+            Device.Info = new TabletInfo();
 
             var phone = new Phone(log);
             MessagingCenter.Subscribe<Page, AlertArguments>(phone, Page.AlertSignalName, (page, alert) => phone.OnAlert(alert));
