@@ -26,27 +26,6 @@ namespace Lanvelio.Tests
         }
 
         [Fact]
-        public void OfflineTheApplicationsComeFromTheCache()
-        {
-            var online = SignIn();
-            Tap(online.ToolbarItems.First(t => t.Text == "Logout"));
-            Network("None");
-
-            TypeLogin(Server.Url, User, Password);
-            var offline = Buttons(WaitForPage<ApplicationsView>());
-            WaitUntil(() => offline[0].IsVisible, "the ADI button from the cache");
-        }
-
-        [Fact]
-        public void LogoutGoesBackToLogin()
-        {
-            var applications = SignIn();
-            Tap(applications.ToolbarItems.First(t => t.Text == "Logout"));
-
-            WaitForPage<LoginView>();
-        }
-
-        [Fact]
         public void EveryToolbarShowsTheNetworkState()
         {
             Network("Internet:Cellular");
@@ -55,10 +34,8 @@ namespace Lanvelio.Tests
             Assert.Equal("Rete", state.Text);
             Assert.Equal("network.png", state.IconImageSource is FileImageSource icon ? icon.File : null);
 
-            Tap(applications.ToolbarItems.First(t => t.Text == "Logout"));
             Network("Local");
-            Phone.Dispose();
-            StartApp();
+            Tap(applications.ToolbarItems.First(t => t.Text == "Logout"));
             Assert.Equal("Rete locale", WaitForPage<LoginView>().ToolbarItems.Single().Text);
         }
 

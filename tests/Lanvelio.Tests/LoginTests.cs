@@ -70,16 +70,18 @@ namespace Lanvelio.Tests
         }
 
         [Fact]
-        public void OfflineSignInTakesOnlyTheSavedLogin()
+        public void AfterLogoutOfflineSignInTakesOnlyTheSavedLoginAndCachedApplications()
         {
             var applications = SignIn();
             Tap(applications.ToolbarItems.First(t => t.Text == "Logout"));
+            WaitForPage<LoginView>();
             Network("None");
 
             TypeLogin(Server.Url, User, "altra");
             WaitForAlert("Username o password incorretti.");
             TypeLogin(Server.Url, User, Password);
-            WaitForPage<ApplicationsView>();
+            var adi = Find<Frame>(WaitForPage<ApplicationsView>()).First();
+            WaitUntil(() => adi.IsVisible, "the ADI button from the cache");
         }
 
         [Fact]
