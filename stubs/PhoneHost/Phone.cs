@@ -1,7 +1,7 @@
-// Host stand-in: plays the phone's part for Lanvelio.App with no renderer. It starts the app, puts
-// each new main page on screen, prints each page that comes on top and each alert, and answers each
-// alert with its accept button, as a person tapping it would (an alert with one button is closed
-// with that button).
+// Host stand-in: plays the phone's part for Lanvelio.App with no renderer. It starts the app on its
+// own UI thread, puts each new main page on screen, prints each page that comes on top and each
+// alert, and answers each alert with its accept button, as a person tapping it would (an alert with
+// one button is closed with that button).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +13,7 @@ namespace PhoneHost
 {
     public class Phone : IDisposable
     {
+        static readonly PlatformServices platformServices = new PlatformServices();
         static bool platformReady;
         readonly object gate = new object();
         readonly List<AlertArguments> alerts = new List<AlertArguments>();
@@ -22,7 +23,13 @@ namespace PhoneHost
         Phone(TextWriter log)
         {
             this.log = log;
+            MainThread = new MainThread(ex => log.WriteLine($"error: {ex}"));
         }
+
+        /// <summary>
+        /// The app's UI thread: a finger acts through it.
+        /// </summary>
+        public MainThread MainThread { get; }
 
         public App App { get; private set; }
 
@@ -48,28 +55,33 @@ namespace PhoneHost
             if (!platformReady)
             {
                 platformReady = true;
-                Device.PlatformServices = new PlatformServices();
+                Device.PlatformServices = platformServices;
                 Device.SetIdiom(TargetIdiom.Tablet);
                 DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             }
             Device.Info = new TabletInfo();
 
             var phone = new Phone(log);
+            platformServices.MainThread = phone.MainThread;
             MessagingCenter.Subscribe<Page, AlertArguments>(phone, Page.AlertSignalName, (page, alert) => phone.OnAlert(alert));
-            phone.App = new App();
-            phone.App.PropertyChanged += (s, e) =>
+            phone.MainThread.Invoke(() =>
             {
-                if (e.PropertyName == nameof(Application.MainPage))
-                    phone.OnMainPage();
-            };
-            phone.OnMainPage();
-            phone.App.SendStart();
+                phone.App = new App();
+                phone.App.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName == nameof(Application.MainPage))
+                        phone.OnMainPage();
+                };
+                phone.OnMainPage();
+                phone.App.SendStart();
+            });
             return phone;
         }
 
         public void Dispose()
         {
-            App.SendSleep();
+            MainThread.Invoke(() => App.SendSleep());
+            MainThread.Dispose();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
         }
 

@@ -14,13 +14,18 @@ namespace PhoneHost
 {
     public class PlatformServices : IPlatformServices
     {
-        public bool IsInvokeRequired => false;
+        /// <summary>
+        /// The UI thread of the app running now.
+        /// </summary>
+        public MainThread MainThread { get; set; }
+
+        public bool IsInvokeRequired => !MainThread.IsCurrent;
 
         public string RuntimePlatform => Device.Android;
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-        public void BeginInvokeOnMainThread(Action action) => action();
+        public void BeginInvokeOnMainThread(Action action) => MainThread.Post(action);
 
         public Ticker CreateTicker() => new TimerTicker();
 
@@ -64,11 +69,12 @@ namespace PhoneHost
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
-            timer = new Timer(_ =>
+            var mainThread = MainThread;
+            timer = new Timer(_ => mainThread.Post(() =>
             {
                 if (!callback())
                     timer.Dispose();
-            }, null, interval, interval);
+            }), null, interval, interval);
         }
 
         public void QuitApplication() => Environment.Exit(0);

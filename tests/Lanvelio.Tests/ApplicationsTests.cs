@@ -9,7 +9,7 @@ namespace Lanvelio.Tests
 {
     public class ApplicationsTests : AppTest
     {
-        static Frame[] Buttons(ApplicationsView page) => Find<Frame>(page).ToArray();
+        List<Frame> Buttons(ApplicationsView page) => Find<Frame>(page);
 
         [Fact]
         public void AdiShowsOnlyWhenGrantedAndRfidAlways()

@@ -17,7 +17,7 @@ namespace Lanvelio.Tests
 
             StartApp();
             var login = WaitForPage<LoginView>();
-            var entries = Find<Entry>(login).ToList();
+            var entries = Find<Entry>(login);
 
             WaitUntil(() => entries[2].Text == "segreta", "the saved password");
             Assert.Equal("http://127.0.0.1:8123", entries[0].Text);
@@ -29,7 +29,7 @@ namespace Lanvelio.Tests
         public void StartWithNothingSavedShowsTheDefaultHost()
         {
             StartApp();
-            var entries = Find<Entry>(WaitForPage<LoginView>()).ToList();
+            var entries = Find<Entry>(WaitForPage<LoginView>());
 
             WaitUntil(() => entries[0].Text != null, "the host");
             Assert.Equal("https://www.carehost.example", entries[0].Text);

@@ -14,15 +14,21 @@ namespace Lanvelio.Tests
         /// <summary>
         /// Ticks the first and last action and fills diary, km and travel time.
         /// </summary>
-        static void FillIn(PatientCareView care)
+        void FillIn(PatientCareView care)
         {
             var actions = care.FindByName<ListView>("ActionList");
             WaitUntil(() => actions.TemplatedItems.Count == 3, "the care's actions");
             foreach (var row in new[] { 0, 2 })
-                Find<Switch>(((ViewCell)actions.TemplatedItems[row]).View).Single().IsToggled = true;
-            care.FindByName<Editor>("Editor1").Text = "Ferita pulita";
-            care.FindByName<Entry>("Km").Text = "12";
-            care.FindByName<Entry>("TravelTime").Text = "25";
+            {
+                var tick = Find<Switch>(OnMain(() => ((ViewCell)actions.TemplatedItems[row]).View)).Single();
+                OnMain(() => tick.IsToggled = true);
+            }
+            OnMain(() =>
+            {
+                care.FindByName<Editor>("Editor1").Text = "Ferita pulita";
+                care.FindByName<Entry>("Km").Text = "12";
+                care.FindByName<Entry>("TravelTime").Text = "25";
+            });
         }
 
         [Fact]

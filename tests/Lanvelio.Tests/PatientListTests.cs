@@ -13,7 +13,7 @@ namespace Lanvelio.Tests
         public void PickedPatientAndAddressOpenThePatientMenuInTheSideMenuShell()
         {
             var list = OpenPatientList();
-            var pickers = Find<Picker>(list).ToArray();
+            var pickers = Find<Picker>(list);
 
             Pick(pickers[0], "Giuseppe Verdi");
             WaitUntil(() => pickers[1].ItemsSource?.Count == 2, "the two addresses");

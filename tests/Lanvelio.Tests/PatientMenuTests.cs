@@ -11,7 +11,7 @@ namespace Lanvelio.Tests
 {
     public class PatientMenuTests : PatientTest
     {
-        static ListView SideMenu(Page shell) => Find<ListView>(((MasterDetailView)shell).Master).Single();
+        ListView SideMenu(Page shell) => Find<ListView>(((MasterDetailView)shell).Master).Single();
 
         [Fact]
         public void SideMenuListsTheSectionsAndOpensThePatientMenu()
@@ -21,7 +21,7 @@ namespace Lanvelio.Tests
 
             Assert.Equal(new[] { "Accessi domiciliari" }, sideMenu.ItemsSource.Cast<MasterPageItem>().Select(i => i.Title));
             Assert.Equal("ADI", ViewModel<MenuViewModel>(((MasterDetailView)Phone.App.MainPage).Master).NomeApplicazione);
-            sideMenu.NotifyRowTapped(0, null);
+            OnMain(() => sideMenu.NotifyRowTapped(0, null));
 
             WaitUntil(() => Phone.TopPage is PatientMenuView other && other != menu, "a new patient menu");
             Assert.Equal(1, ViewModel<PatientMenuViewModel>(Phone.TopPage).PatientInfo.ID);
@@ -41,7 +41,7 @@ namespace Lanvelio.Tests
             var menu = OpenPatientMenu("Giuseppe Verdi", "Via Roma 12, Parma");
             var calendar = menu.FindByName<RadCalendar>("Calendar");
 
-            calendar.SendNativeControlLoaded();
+            OnMain(() => calendar.SendNativeControlLoaded());
 
             Assert.Equal(CalendarViewMode.Week, calendar.ViewMode);
             Assert.Equal(new[] { 501, 502, 503 }, calendar.AppointmentsSource.Cast<Models.Patients.PatientScheduledCare>().Select(a => a.Id));
@@ -70,7 +70,7 @@ namespace Lanvelio.Tests
             var calendar = menu.FindByName<RadCalendar>("Calendar");
 
             foreach (var appointment in calendar.AppointmentsSource.Cast<Models.Patients.PatientScheduledCare>().Where(a => a.Id != 501))
-                calendar.SendAppointmentTapped(appointment);
+                OnMain(() => calendar.SendAppointmentTapped(appointment));
 
             Assert.Equal(2, Phone.Alerts.Count(a => a.Message == "Procedere con la rendicontazione?"));
             Assert.Empty(CachedCares());
@@ -101,7 +101,8 @@ namespace Lanvelio.Tests
             Assert.Equal("-", ViewModel<PatientMenuViewModel>(menu).DataUltimoIngressoInfo);
 
             Cache(new CareItem(1) { AddressID = 11, StartDate = new DateTime(2026, 12, 13, 7, 30, 5), ScheduledCareID = -1 });
-            SideMenu(Phone.App.MainPage).NotifyRowTapped(0, null);
+            var sideMenu = SideMenu(Phone.App.MainPage);
+            OnMain(() => sideMenu.NotifyRowTapped(0, null));
             WaitUntil(() => Phone.TopPage is PatientMenuView other && other != menu, "a new patient menu");
 
             Assert.Equal("13/12/2026 07:30:05", ViewModel<PatientMenuViewModel>(Phone.TopPage).DataUltimoIngressoInfo);

@@ -21,7 +21,7 @@ namespace Lanvelio.Tests
             {
                 Tap(rfid.ToolbarItems.First(t => t.Text == "Scan"));
                 var scanner = WaitForPage<ZXingScannerPage>();
-                Assert.True(scanner.SendCameraCode(code));
+                Assert.True(OnMain(() => scanner.SendCameraCode(code)));
 
                 Assert.Equal("Scanned Barcode", WaitForAlert(code).Title);
                 Assert.False(scanner.IsScanning);

@@ -56,10 +56,20 @@ namespace Lanvelio.Tests.Support
             }
         }
 
-        protected static void WaitUntil(Func<bool> condition, string what, int seconds = 15)
+        /// <summary>
+        /// Runs a finger's action on the app's UI thread.
+        /// </summary>
+        protected void OnMain(Action action) => Phone.MainThread.Invoke(action);
+
+        protected T OnMain<T>(Func<T> read) => Phone.MainThread.Invoke(read);
+
+        /// <summary>
+        /// Waits for what the app shows, looked at on its UI thread once it runs.
+        /// </summary>
+        protected void WaitUntil(Func<bool> condition, string what, int seconds = 15)
         {
             var clock = Stopwatch.StartNew();
-            while (!condition())
+            while (!(Phone == null ? condition() : OnMain(condition)))
             {
                 if (clock.Elapsed > TimeSpan.FromSeconds(seconds))
                     throw new TimeoutException("Waited in vain for " + what);
@@ -69,7 +79,7 @@ namespace Lanvelio.Tests.Support
 
         protected T WaitForPage<T>() where T : Page
         {
-            WaitUntil(() => Phone.TopPage is T, typeof(T).Name + " on top; log:\n" + Log);
+            WaitUntil(() => Phone.TopPage is T, typeof(T).Name + " on top; main page " + Phone.App.MainPage + "; log:\n" + Log);
             return (T)Phone.TopPage;
         }
 
@@ -84,24 +94,26 @@ namespace Lanvelio.Tests.Support
         /// <summary>
         /// The views under an element, in the order they are laid out.
         /// </summary>
-        protected static IEnumerable<T> Find<T>(Element root) where T : Element
+        protected List<T> Find<T>(Element root) where T : Element => OnMain(() => Descendants<T>(root).ToList());
+
+        static IEnumerable<T> Descendants<T>(Element root) where T : Element
         {
             foreach (var child in ((IElementController)root).LogicalChildren)
             {
                 if (child is T found)
                     yield return found;
-                foreach (var inner in Find<T>(child))
+                foreach (var inner in Descendants<T>(child))
                     yield return inner;
             }
         }
 
-        protected static Button FindButton(Page page, string text) => Find<Button>(page).Single(b => b.Text == text);
+        protected Button FindButton(Page page, string text) => Find<Button>(page).Single(b => b.Text == text);
 
-        protected static void Tap(Button button) => button.SendClicked();
+        protected void Tap(Button button) => OnMain(() => button.SendClicked());
 
-        protected static void Tap(ToolbarItem item) => ((IMenuItemController)item).Activate();
+        protected void Tap(ToolbarItem item) => OnMain(() => ((IMenuItemController)item).Activate());
 
-        protected static void Tap(TapGestureRecognizer tap) => tap.Command.Execute(tap.CommandParameter);
+        protected void Tap(TapGestureRecognizer tap) => OnMain(() => tap.Command.Execute(tap.CommandParameter));
 
         /// <summary>
         /// Types the address, waits for the login saved for it to be filled in, types user and
@@ -111,23 +123,34 @@ namespace Lanvelio.Tests.Support
         {
             var login = WaitForPage<LoginView>();
             var viewModel = ViewModel<LoginViewModel>(login);
-            WaitUntil(() => viewModel.Password != null, "the saved login of the last host");
-            var entries = Find<Entry>(login).ToList();
+            var entries = Find<Entry>(login);
+
+            // Filling in a saved login ends with its "save" switch. An address set by the app is
+            // pushed back by its two-way binding, so its lookup runs twice: wait until none is left.
+            var filled = new SemaphoreSlim(0);
+            PropertyChangedEventHandler onFilled = (s, e) =>
+            {
+                if (e.PropertyName == nameof(LoginViewModel.SavePassword))
+                    filled.Release();
+            };
+            viewModel.PropertyChanged += onFilled;
+            if (viewModel.Password == null)
+                filled.Wait(TimeSpan.FromSeconds(10));
             if (entries[0].Text != url)
             {
-                var filled = new ManualResetEventSlim();
-                PropertyChangedEventHandler onFilled = (s, e) =>
-                {
-                    if (e.PropertyName == nameof(LoginViewModel.Password))
-                        filled.Set();
-                };
-                viewModel.PropertyChanged += onFilled;
-                entries[0].Text = url;
+                OnMain(() => entries[0].Text = url);
                 filled.Wait(TimeSpan.FromSeconds(10));
-                viewModel.PropertyChanged -= onFilled;
             }
-            entries[1].Text = user;
-            entries[2].Text = password;
+            while (filled.Wait(300))
+            {
+            }
+            viewModel.PropertyChanged -= onFilled;
+
+            OnMain(() =>
+            {
+                entries[1].Text = user;
+                entries[2].Text = password;
+            });
             Tap(FindButton(login, "Login"));
         }
 
@@ -136,7 +159,10 @@ namespace Lanvelio.Tests.Support
             if (Phone == null)
                 StartApp();
             TypeLogin(Server.Url, user, password);
-            return WaitForPage<ApplicationsView>();
+            var applications = WaitForPage<ApplicationsView>();
+            // The page has loaded when its last step, the RFID button, is set.
+            WaitUntil(() => ViewModel<ApplicationsViewModel>(applications).Button_RFID != null, "the applications");
+            return applications;
         }
     }
 }

@@ -20,7 +20,8 @@ namespace Lanvelio.Tests.Support
             WaitUntil(() => adi.IsVisible, "the ADI button");
             Tap((TapGestureRecognizer)adi.GestureRecognizers[0]);
             var list = WaitForPage<PatientListView>();
-            WaitUntil(() => Find<Picker>(list).First().ItemsSource?.Count > 0, "the patients");
+            // The load ends with its message about the cares saved offline; a finger waits for it.
+            WaitUntil(() => ViewModel<PatientListViewModel>(list).Messaggio != null, "the patient list to load");
             return list;
         }
 
@@ -34,16 +35,16 @@ namespace Lanvelio.Tests.Support
             return WaitForPage<PatientMenuView>();
         }
 
-        protected static void Pick(Picker picker, string name)
+        protected void Pick(Picker picker, string name)
         {
             WaitUntil(() => picker.ItemsSource?.Count > 0, "items to pick");
-            picker.SelectedItem = picker.ItemsSource.Cast<object>().Single(i => (string)i.GetType().GetProperty("Name").GetValue(i) == name);
+            OnMain(() => picker.SelectedItem = picker.ItemsSource.Cast<object>().Single(i => (string)i.GetType().GetProperty("Name").GetValue(i) == name));
         }
 
         protected PatientCareView TapAppointment(PatientMenuView menu, int id)
         {
             var calendar = menu.FindByName<RadCalendar>("Calendar");
-            calendar.SendAppointmentTapped(calendar.AppointmentsSource.Single(a => ((Models.Patients.PatientScheduledCare)a).Id == id));
+            OnMain(() => calendar.SendAppointmentTapped(calendar.AppointmentsSource.Single(a => ((Models.Patients.PatientScheduledCare)a).Id == id)));
             return WaitForPage<PatientCareView>();
         }
 
