@@ -140,8 +140,9 @@ namespace Lanvelio.Services.Navigation
                                 masterDetailPage.Detail = new CustomNavigationView(page);
 
                                 // On phones and in landscape the side menu closes after a page is
-                                // picked. On a tablet in portrait its state is left unchanged.
-                                if (Device.Idiom == TargetIdiom.Phone || CrossDeviceOrientation.Current.CurrentOrientation == DeviceOrientations.LandscapeLeft || CrossDeviceOrientation.Current.CurrentOrientation == DeviceOrientations.LandscapeRight)
+                                // picked, unless the shell is split and always shows it. On a tablet
+                                // in portrait its state is left unchanged.
+                                if (masterDetailPage.MasterBehavior != MasterBehavior.Split && (Device.Idiom == TargetIdiom.Phone || CrossDeviceOrientation.Current.CurrentOrientation == DeviceOrientations.LandscapeLeft || CrossDeviceOrientation.Current.CurrentOrientation == DeviceOrientations.LandscapeRight))
                                 {
                                     masterDetailPage.IsPresented = false;
                                 }
@@ -173,7 +174,7 @@ namespace Lanvelio.Services.Navigation
             };
 
 
-            if (Device.Idiom == TargetIdiom.Phone || CrossDeviceOrientation.Current.CurrentOrientation == DeviceOrientations.LandscapeLeft || CrossDeviceOrientation.Current.CurrentOrientation == DeviceOrientations.LandscapeRight)
+            if (masterDetailPage.MasterBehavior != MasterBehavior.Split && (Device.Idiom == TargetIdiom.Phone || CrossDeviceOrientation.Current.CurrentOrientation == DeviceOrientations.LandscapeLeft || CrossDeviceOrientation.Current.CurrentOrientation == DeviceOrientations.LandscapeRight))
             {
                 masterDetailPage.IsPresented = false;
             }
