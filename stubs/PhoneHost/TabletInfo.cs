@@ -1,5 +1,5 @@
 // Host stand-in: the tablet's screen, turned as the orientation stand-in (LANVELIO_ORIENTATION)
-// says when the app starts.
+// says when the app starts, and again at each turn it reports.
 using Plugin.DeviceOrientation;
 using DeviceOrientation = Xamarin.Forms.Internals.DeviceOrientation;
 using Plugin.DeviceOrientation.Abstractions;
@@ -18,8 +18,11 @@ namespace PhoneHost
 
         public TabletInfo()
         {
-            CurrentOrientation = IsLandscape ? DeviceOrientation.Landscape : DeviceOrientation.Portrait;
+            Turn();
+            CrossDeviceOrientation.Current.OrientationChanged += (s, e) => Turn();
         }
+
+        void Turn() => CurrentOrientation = IsLandscape ? DeviceOrientation.Landscape : DeviceOrientation.Portrait;
 
         static bool IsLandscape =>
             CrossDeviceOrientation.Current.CurrentOrientation == DeviceOrientations.LandscapeLeft ||

@@ -3,6 +3,8 @@ using Lanvelio.Models.Care;
 using Lanvelio.Tests.Support;
 using Lanvelio.ViewModels;
 using Lanvelio.Views;
+using Plugin.DeviceOrientation;
+using Plugin.DeviceOrientation.Abstractions;
 using Telerik.XamarinForms.Input;
 using Xamarin.Forms;
 using Xunit;
@@ -25,6 +27,24 @@ namespace Lanvelio.Tests
 
             WaitUntil(() => Phone.TopPage is PatientMenuView other && other != menu, "a new patient menu");
             Assert.Equal(1, ViewModel<PatientMenuViewModel>(Phone.TopPage).PatientInfo.ID);
+        }
+
+        [Fact]
+        public void InLandscapeTheShellIsSplitAndFollowsATurnOfTheTablet()
+        {
+            Environment.SetEnvironmentVariable("LANVELIO_ORIENTATION", "LandscapeLeft");
+            var menu = OpenPatientMenu("Giuseppe Verdi", "Via Roma 12, Parma");
+            var shell = (MasterDetailView)Phone.App.MainPage;
+            var sideMenu = SideMenu(shell);
+
+            Assert.Equal(MasterBehavior.Split, shell.MasterBehavior);
+            OnMain(() => sideMenu.NotifyRowTapped(0, null));
+            WaitUntil(() => Phone.TopPage is PatientMenuView other && other != menu && ViewModel<PatientMenuViewModel>(other).PatientInfo?.ID == 1, "a new patient menu; log:\n" + Log);
+
+            OnMain(() => CrossDeviceOrientation.Current.SendOrientationChanged(DeviceOrientations.Portrait));
+            Assert.Equal(MasterBehavior.SplitOnLandscape, shell.MasterBehavior);
+            OnMain(() => CrossDeviceOrientation.Current.SendOrientationChanged(DeviceOrientations.LandscapeRight));
+            Assert.Equal(MasterBehavior.Split, shell.MasterBehavior);
         }
 
         [Fact]

@@ -1,6 +1,6 @@
 // Stand-in for the tablet's orientation sensor (Xam.Plugin.DeviceOrientation is not served). The
 // orientation is LANVELIO_ORIENTATION, a DeviceOrientations name read at each call; unset it is
-// Portrait.
+// Portrait. SendOrientationChanged plays the sensor reporting a turn.
 using System;
 using Plugin.DeviceOrientation.Abstractions;
 
@@ -12,9 +12,16 @@ namespace Plugin.DeviceOrientation
             (DeviceOrientations)Enum.Parse(typeof(DeviceOrientations),
                 Environment.GetEnvironmentVariable("LANVELIO_ORIENTATION") ?? nameof(DeviceOrientations.Portrait), true);
 
+        public event EventHandler OrientationChanged;
+
         /// <summary>
-        /// A setting has no sensor behind it to report a turn, so this is never raised.
+        /// Turns the tablet: from now on CurrentOrientation reports the new orientation, and
+        /// OrientationChanged is raised on the caller's thread.
         /// </summary>
-        public event EventHandler OrientationChanged { add { } remove { } }
+        public void SendOrientationChanged(DeviceOrientations orientation)
+        {
+            Environment.SetEnvironmentVariable("LANVELIO_ORIENTATION", orientation.ToString());
+            OrientationChanged?.Invoke(this, EventArgs.Empty);
+        }
     }
 }
