@@ -1,6 +1,8 @@
+using Lanvelio.Models.Care;
 using Lanvelio.Services.Galvano;
 using Lanvelio.Tests.Support;
 using Lanvelio.ViewModels.Base;
+using Refit;
 using Xunit;
 
 namespace Lanvelio.Tests
@@ -36,6 +38,26 @@ namespace Lanvelio.Tests
             Assert.Null(await galvano.Applications());
             Assert.Null(await galvano.GetPatients());
             Assert.Equal(new[] { "ADI" }, await galvano.GetApplications());
+        }
+
+        [Fact]
+        public async Task CaresSavedOfflineKeepTheirOwnEntriesAndLeaveOnlyWhenTheServerTakesThem()
+        {
+            SignIn();
+            Network("None");
+            var start = new DateTime(2026, 12, 15, 9, 0, 0);
+            await galvano.SaveCare(new CareItem(1) { AddressID = 23, StartDate = start, ToSend = true });
+            await galvano.SaveCare(new CareItem(12) { AddressID = 3, StartDate = start, ToSend = true });
+            Assert.Equal(2, (await galvano.GetCares()).Count);
+
+            Network(null);
+            App.Password = "sbagliata";
+            await Assert.ThrowsAsync<ApiException>(() => galvano.SaveCares());
+            Assert.Equal(2, (await galvano.GetCares()).Count);
+
+            App.Password = Password;
+            await galvano.SaveCares();
+            Assert.Empty(await galvano.GetCares());
         }
 
         [Fact]

@@ -66,9 +66,21 @@ namespace Lanvelio.Tests
             var online = ViewModel<PatientListViewModel>(OpenPatientList((ApplicationsView)Phone.TopPage));
             WaitUntil(() => online.Messaggio != null, "the sent count");
             Assert.Equal("Erano presenti 1 prestazioni salvate offline che sono state ora spedite", online.Messaggio);
-            WaitUntil(() => Server.Lines.Any(l => l.Contains("\"scheduledCareID\":601")), "the care on the server");
-            WaitUntil(() => CachedCares().Count == 1, "the sent care to leave the cache");
             Assert.False(CachedCares().Single().ToSend);
+            Assert.False(online.IsBusy);
+            WaitUntil(() => Server.Lines.Any(l => l.Contains("\"scheduledCareID\":601")), "the care on the server");
+        }
+
+        [Fact]
+        public void OfflineWithNoPatientsCachedTheFailedLoadIsShown()
+        {
+            var applications = SignIn();
+            Network("None");
+
+            var list = ViewModel<PatientListViewModel>(OpenPatientList(applications));
+
+            Assert.Equal("Impossibile caricare i pazienti o spedire le prestazioni salvate offline.", list.Messaggio);
+            Assert.Null(list.Patients);
         }
     }
 }

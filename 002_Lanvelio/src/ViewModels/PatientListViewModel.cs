@@ -106,15 +106,23 @@ namespace Lanvelio.ViewModels
         public override async Task InitializeAsync(object navigationData)
         {
             IsBusy = true;
-            // The cares check runs as a continuation and is not awaited, so IsBusy turns false
-            // before sending ends, and any error in it is not seen here.
-            await GalvanoService.GetPatients().ContinueWith(p => Patients = p.Result.ToObservableCollection()).ContinueWith(p => CheckCares());;
+            // IsBusy turns false once the cares check, sending included, has ended; a failed load
+            // or sending is shown in the message.
+            try
+            {
+                Patients = (await GalvanoService.GetPatients()).ToObservableCollection();
+                await CheckCares();
+            }
+            catch (Exception)
+            {
+                Messaggio = "Impossibile caricare i pazienti o spedire le prestazioni salvate offline.";
+            }
             IsBusy = false;
         }
 
         private async Task CheckCares()
         {
-            await GalvanoService.GetCares().ContinueWith(c => CaresToSend = c.Result.ToObservableCollection());
+            CaresToSend = (await GalvanoService.GetCares()).ToObservableCollection();
             if (CaresToSend != null)
             {
                 // Only records marked ToSend count; open access records still waiting for an exit

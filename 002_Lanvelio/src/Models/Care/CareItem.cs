@@ -39,12 +39,12 @@ namespace Lanvelio.Models.Care
         public DateTime ExitDate { get; set; }
 
         /// <summary>
-        /// IDs and start time are joined with no separator, e.g. patient 12 at address 3 gives
-        /// "123" followed by the 14 digits of the start time. StartDate must be set.
+        /// IDs and start time are joined with "_", e.g. patient 12 at address 3 gives "12_3_"
+        /// followed by the 14 digits of the start time. StartDate must be set.
         /// </summary>
         public string GetKey()
         {
-            return this.PatientID.ToString()+this.AddressID.ToString()+this.StartDate.Value.ToString("yyyyMMddHHmmss");
+            return this.PatientID.ToString()+"_"+this.AddressID.ToString()+"_"+this.StartDate.Value.ToString("yyyyMMddHHmmss");
         }
 
         public bool ToSend { get; set; }

@@ -295,17 +295,16 @@ namespace Lanvelio.Services.Galvano
             if (ConnectivityService.IsConnected())
             {
                 BlobCache.ForcedDateTimeKind = System.DateTimeKind.Local;
-                (BlobCache.Secure).GetAllObjects<CareItem>().Subscribe(items =>
+                // Each care leaves the cache only once the server has taken it; a failed save ends
+                // the sending with its exception and leaves that care and the rest cached.
+                foreach (CareItem item in await BlobCache.Secure.GetAllObjects<CareItem>())
                 {
-                    Parallel.ForEach<CareItem>(items, async item =>
+                    if (item.ToSend)
                     {
-                        if (item.ToSend)
-                        {
-                            await Service.SaveCare(item);
-                            await BlobCache.Secure.InvalidateObject<CareItem>(item.GetKey());
-                        }
-                    });
-                });
+                        await Service.SaveCare(item);
+                        await BlobCache.Secure.InvalidateObject<CareItem>(item.GetKey());
+                    }
+                }
             }
         }
 
