@@ -72,6 +72,22 @@ namespace Lanvelio.Tests
         }
 
         [Fact]
+        public void WithoutAPositionTheCareIsNotSavedAndTheUserIsTold()
+        {
+            var care = OpenScheduledCare();
+            FillIn(care);
+            Environment.SetEnvironmentVariable("LANVELIO_POSITION", "denied");
+
+            Tap(FindButton(care, "REGISTRA PRESTAZIONE"));
+
+            WaitForAlert("Impossibile rilevare la posizione GPS.");
+            Assert.False(ViewModel<PatientCareViewModel>(care).IsBusy);
+            Assert.Same(care, Phone.TopPage);
+            Assert.False(CachedCares().Single().ToSend);
+            Assert.DoesNotContain(Server.Lines, l => l.StartsWith("prestazione"));
+        }
+
+        [Fact]
         public void AnnullaKeepsTheAccessOpenAndItIsRestoredLater()
         {
             var care = OpenScheduledCare();
@@ -105,6 +121,21 @@ namespace Lanvelio.Tests
             Assert.Null(restored.ScheduledCare);
             Assert.Equal(201, restored.CareSelected.ID);
             Assert.NotNull(restored.CareItem.EndDate);
+        }
+
+        [Fact]
+        public void ScheduledAccessWhoseCareIsNoLongerListedOpensWithNoCareChosen()
+        {
+            var list = OpenPatientList();
+            Cache(new CareItem(1) { AddressID = 11, StartDate = new DateTime(2026, 12, 10, 9, 0, 0), ScheduledCareID = 999, CareID = 101 });
+            var menu = OpenPatientMenu("Giuseppe Verdi", "Via Roma 12, Parma", list);
+
+            Tap(FindButton(menu, "Completa rendicontazione in sospeso"));
+
+            var restored = ViewModel<PatientCareViewModel>(WaitForPage<PatientCareView>());
+            WaitUntil(() => restored.OraInizio == new TimeSpan(9, 0, 0), "the access's start time");
+            Assert.Null(restored.ScheduledCare);
+            Assert.Null(restored.CareSelected);
         }
 
         [Fact]

@@ -98,6 +98,23 @@ namespace Lanvelio.Tests
         }
 
         [Fact]
+        public void WithoutAPositionNoAccessIsOpenedAndTheUserIsTold()
+        {
+            var menu = OpenPatientMenu("Giuseppe Verdi", "Via Roma 12, Parma");
+            var calendar = menu.FindByName<RadCalendar>("Calendar");
+            Environment.SetEnvironmentVariable("LANVELIO_POSITION", "denied");
+
+            OnMain(() => calendar.SendAppointmentTapped(calendar.AppointmentsSource.Cast<Models.Patients.PatientScheduledCare>().Single(a => a.Id == 501)));
+            WaitForAlert("Impossibile rilevare la posizione GPS.");
+            Tap(FindButton(menu, "Rendiconta prestazione non programmata"));
+
+            WaitUntil(() => Phone.Alerts.Count(a => a.Message == "Impossibile rilevare la posizione GPS.") == 2, "the second alert");
+            Assert.False(ViewModel<PatientMenuViewModel>(menu).IsBusy);
+            Assert.Same(menu, Phone.TopPage);
+            Assert.Empty(CachedCares());
+        }
+
+        [Fact]
         public void UnscheduledReportOpensTheCarePage()
         {
             var menu = OpenPatientMenu("Maria Callas", "Via Verdi 5, Milano");

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Akavache;
 using Plugin.Geolocator;
+using Plugin.Geolocator.Abstractions;
 using Lanvelio.Extensions;
 using Lanvelio.Models.Care;
 using Lanvelio.Models.Navigations;
@@ -169,9 +170,19 @@ namespace Lanvelio.ViewModels
             // Recupera la geolocalizzazione
             var locator = CrossGeolocator.Current;
             // Accuracy is in metres. The fix is requested with a 10 second timeout before the
-            // report is filled in.
+            // report is filled in; without one the report is not saved.
             locator.DesiredAccuracy = 50;
-            var Position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
+            Position Position;
+            try
+            {
+                Position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
+            }
+            catch (Exception)
+            {
+                await DialogService.ShowAlertAsync("Impossibile rilevare la posizione GPS.", "LANVELIO", "OK");
+                IsBusy = false;
+                return;
+            }
 
             CareItem.ExitDate = DateTime.Now;
             CareItem.ExitLatitude = (float)Position.Latitude;
@@ -193,16 +204,13 @@ namespace Lanvelio.ViewModels
             BlobCache.ForcedDateTimeKind = DateTimeKind.Local;
             // Every unsent entry for this patient and address is removed, so the visit is no
             // longer offered for restore.
-            BlobCache.Secure.GetAllObjects<CareItem>().Subscribe(items =>
+            foreach (var item in await BlobCache.Secure.GetAllObjects<CareItem>())
             {
-                Parallel.ForEach(items, async item =>
-                {
-                    if (item.PatientID == PatientInfo.ID
-                        && item.AddressID == PatientInfo.SelectedAddress.ID
-                        && item.ToSend == false) 
-                        await BlobCache.Secure.InvalidateObject<CareItem>(item.GetKey());
-                });
-            });
+                if (item.PatientID == PatientInfo.ID
+                    && item.AddressID == PatientInfo.SelectedAddress.ID
+                    && item.ToSend == false) 
+                    await BlobCache.Secure.InvalidateObject<CareItem>(item.GetKey());
+            }
 
             // Salva la prestazione
             await GalvanoService.SaveCare(CareItem);
@@ -294,10 +302,10 @@ namespace Lanvelio.ViewModels
                     else
                     {
                         // The care selected on the patient wins. Otherwise it is looked up by the
-                        // ID stored in the cached entry.
+                        // ID stored in the cached entry; with no match no care is chosen.
                         ScheduledCare = PatientInfo.SelectedScheduledCare != null ? PatientInfo.SelectedScheduledCare : PatientInfo.ScheduledCares.FirstOrDefault(a => a.Id == CareItem.ScheduledCareID);
 
-                        CareSelected = PatientInfo.Cares.FirstOrDefault(a => a.ID == ScheduledCare.CareId);
+                        CareSelected = PatientInfo.Cares.FirstOrDefault(a => a.ID == ScheduledCare?.CareId);
                     }
                 }
                 else

@@ -183,7 +183,15 @@ namespace Lanvelio.ViewModels
                 };
                 // The access time is the tap time, not the scheduled start; the scheduled start
                 // and end go into StartDate and EndDate.
-                await CreateCareItem(PatientInfo.SelectedScheduledCare.StartDate, PatientInfo.SelectedScheduledCare.EndDate, DateTime.Now, prestazionePrevista.Id, prestazionePrevista.CareId);
+                try
+                {
+                    await CreateCareItem(PatientInfo.SelectedScheduledCare.StartDate, PatientInfo.SelectedScheduledCare.EndDate, DateTime.Now, prestazionePrevista.Id, prestazionePrevista.CareId);
+                }
+                catch (Exception)
+                {
+                    await DialogService.ShowAlertAsync("Impossibile rilevare la posizione GPS.", "LANVELIO", "OK");
+                    return;
+                }
                 await NavigationService.NavigateToAsync<PatientCareViewModel>(PatientInfo, NavigationType.MasterDetail);
             }
         }
@@ -202,7 +210,16 @@ namespace Lanvelio.ViewModels
             PatientInfo.SelectedScheduledCare = null;
             // An unscheduled care has no end and uses the same instant as start and access time;
             // the scheduled care and care ids keep the default -1.
-            await CreateCareItem(data, null, data);
+            try
+            {
+                await CreateCareItem(data, null, data);
+            }
+            catch (Exception)
+            {
+                await DialogService.ShowAlertAsync("Impossibile rilevare la posizione GPS.", "LANVELIO", "OK");
+                IsBusy = false;
+                return;
+            }
             await NavigationService.NavigateToAsync<PatientCareViewModel>(PatientInfo, NavigationType.MasterDetail);
             IsBusy = false;
         }
@@ -215,7 +232,8 @@ namespace Lanvelio.ViewModels
         {
             var geolocService = CrossGeolocator.Current;
             // Asks for roughly 50 m accuracy and waits up to 10 seconds; if no position comes
-            // back, the exception stops the method before anything is written to the cache.
+            // back, the exception stops the method before anything is written to the cache, and
+            // the caller shows it.
             geolocService.DesiredAccuracy = 50;
             var position = await geolocService.GetPositionAsync(TimeSpan.FromSeconds(10));
             CareItem = new CareItem(PatientInfo.ID)

@@ -1,5 +1,6 @@
 // Stand-in for the tablet's GPS (Xam.Plugin.Geolocator is not served). The fix is
-// LANVELIO_POSITION, "latitude,longitude" in invariant culture, read at each call.
+// LANVELIO_POSITION, "latitude,longitude" in invariant culture, or "denied" when the app may not
+// use the position, read at each call.
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -25,6 +26,9 @@ namespace Plugin.Geolocator
                 await Task.Delay(timeout);
                 throw new TimeoutException($"Nessuna posizione GPS entro {timeout.TotalSeconds} secondi.");
             }
+
+            if (fix == "denied")
+                throw new UnauthorizedAccessException("Permesso di localizzazione negato.");
 
             var parts = fix.Split(',');
             return new Position(double.Parse(parts[0], CultureInfo.InvariantCulture),
