@@ -47,9 +47,8 @@ namespace Lanvelio.ViewModels
                 _applications = value;
                 //IMPOSTO LE APPLICAZIONI NEL MENU DI NAVIGAZIONE A FIOANCO DELLE IMMAGINI
                 RaisePropertyChanged(() => Applications);
-                // Runs on every assignment, including the fallback list set inside
-                // GenerateMenuItem itself; that nested call sees a non-null list, so it appends
-                // "RFID" again to the fallback list.
+                // Runs on every assignment; the fallback list of GenerateMenuItem is stored in the
+                // field, so it does not run again.
                 GenerateMenuItem();
             }
         }
@@ -204,7 +203,7 @@ namespace Lanvelio.ViewModels
             else
             {
                 //Configuro incamso rfid
-                Applications = new List<string>() { "RFID" };
+                _applications = new List<string>() { "RFID" };
 
                 // Without an application list from the service only the RFID module is shown; the
                 // ADI button keeps its hidden default.

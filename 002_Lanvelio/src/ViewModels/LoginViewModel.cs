@@ -42,8 +42,11 @@ namespace Lanvelio.ViewModels
                 RaisePropertyChanged(() => Url);
 
                 //Provo a ottenere le credenziali salvate in precendenza per l'url selezionato
+                // The result is applied on the main thread, and only while the address is still
+                // the one it was looked up for.
+                var url = Url;
                 if (Url != null) GalvanoService.GetCredentials(Url).ContinueWith(
-                    (c) => { UserName = c.Result.UserName; Password = c.Result.Password; }
+                    (c) => Device.BeginInvokeOnMainThread(() => { if (url == Url) { UserName = c.Result.UserName; Password = c.Result.Password; } })
                 );
             }
         }
@@ -180,9 +183,9 @@ namespace Lanvelio.ViewModels
 
         public LoginViewModel()
         {
-            // Loads the last host asynchronously; assigning Url then triggers the saved-credential
-            // lookup for that address.
-            GalvanoService.GetHost().ContinueWith(task => { return Url = task.Result; });
+            // Loads the last host asynchronously; assigning Url on the main thread then triggers the
+            // saved-credential lookup for that address.
+            GalvanoService.GetHost().ContinueWith(task => Device.BeginInvokeOnMainThread(() => Url = task.Result));
 
             Messaggio = string.Empty;
             IsUserLoggedIn = false;

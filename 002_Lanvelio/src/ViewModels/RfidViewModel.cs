@@ -69,10 +69,8 @@ namespace Lanvelio.ViewModels
         {
             ZXingScannerPage scan = new ZXingScannerPage();
 
-            // The handler is attached only after navigation has finished, so a scan made before
-            // that point is not reported.
-            scan.AutoFocus();
-            await NavigationService.InternalNavigateToAsync(scan);
+            // The handler is attached before the page is shown, so a scan made while it appears is
+            // reported too.
             scan.OnScanResult += (result) => {
                 // Scanning stops at the first result so the handler runs once per scan.
                 scan.IsScanning = false;
@@ -88,6 +86,8 @@ namespace Lanvelio.ViewModels
                     DialogService.ShowAlertAsync(result.Text, "Scanned Barcode", "OK");
                 });
             };
+            scan.AutoFocus();
+            await NavigationService.InternalNavigateToAsync(scan);
         }
     }
 }
