@@ -25,7 +25,7 @@ namespace Lanvelio.Tests
             }
             OnMain(() =>
             {
-                care.FindByName<Editor>("Editor1").Text = "Ferita pulita";
+                care.FindByName<Editor>("Diary").Text = "Ferita pulita";
                 care.FindByName<Entry>("Km").Text = "12";
                 care.FindByName<Entry>("TravelTime").Text = "25";
             });

@@ -21,7 +21,7 @@ namespace Lanvelio.ViewModels
         private string _linkApplicazioni;
 
         private ButtonMenu _buttonAdi;
-        private ButtonMenu button_RFID;
+        private ButtonMenu _buttonRfid;
 
         public MenuItem LogoutIcon
         {
@@ -45,7 +45,7 @@ namespace Lanvelio.ViewModels
             set
             {
                 _applications = value;
-                //IMPOSTO LE APPLICAZIONI NEL MENU DI NAVIGAZIONE A FIOANCO DELLE IMMAGINI
+                //IMPOSTO LE APPLICAZIONI NEL MENU DI NAVIGAZIONE A FIANCO DELLE IMMAGINI
                 RaisePropertyChanged(() => Applications);
                 // Runs on every assignment; the fallback list of GenerateMenuItem is stored in the
                 // field, so it does not run again.
@@ -92,11 +92,11 @@ namespace Lanvelio.ViewModels
         {
             get
             {
-                return button_RFID;
+                return _buttonRfid;
             }
             set
             {
-                button_RFID = value;
+                _buttonRfid = value;
                 RaisePropertyChanged(() => Button_RFID);
             }
         }
@@ -107,8 +107,6 @@ namespace Lanvelio.ViewModels
         async Task NavigateAsync(object value)
         {
             IsBusy = true;
-
-            string action = value.ToString();
 
             // Matches on the object itself, so only string values equal to "ADI" or "RFID"
             // navigate; any other value, including the same text boxed differently, falls to the
@@ -202,7 +200,7 @@ namespace Lanvelio.ViewModels
             }
             else
             {
-                //Configuro incamso rfid
+                //Configuro in caso rfid
                 _applications = new List<string>() { "RFID" };
 
                 // Without an application list from the service only the RFID module is shown; the

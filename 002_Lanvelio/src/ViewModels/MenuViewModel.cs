@@ -136,19 +136,19 @@ namespace Lanvelio.ViewModels
 
                     PatientInfo = info;
 
-                    var ss = info.Sections;
+                    var patientSections = info.Sections;
 
                     // A patient with no sections still gets one access-reporting entry, so the
                     // menu is never empty. Sections must not be null here, or Count throws.
-                    if (ss.Count == 0)
-                        ss = new List<PatientSection>() { new PatientSection()
+                    if (patientSections.Count == 0)
+                        patientSections = new List<PatientSection>() { new PatientSection()
                         {
                             SectionType = "SingoliAccessi",
                             Name = "Rendicontazione accessi"
                         } };
 
                     // Assigning Sections rebuilds the menu through its setter.
-                    Sections = ss;
+                    Sections = patientSections;
 
                     break;
             }

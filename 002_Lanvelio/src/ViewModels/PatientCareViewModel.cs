@@ -172,10 +172,10 @@ namespace Lanvelio.ViewModels
             // Accuracy is in metres. The fix is requested with a 10 second timeout before the
             // report is filled in; without one the report is not saved.
             locator.DesiredAccuracy = 50;
-            Position Position;
+            Position position;
             try
             {
-                Position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
+                position = await locator.GetPositionAsync(TimeSpan.FromSeconds(10));
             }
             catch (Exception)
             {
@@ -185,8 +185,8 @@ namespace Lanvelio.ViewModels
             }
 
             CareItem.ExitDate = DateTime.Now;
-            CareItem.ExitLatitude = (float)Position.Latitude;
-            CareItem.ExitLongitude = (float)Position.Longitude;
+            CareItem.ExitLatitude = (float)position.Latitude;
+            CareItem.ExitLongitude = (float)position.Longitude;
             // Only the IDs of the ticked actions are stored, in list order.
             CareItem.Actions = Actions.Where(a => a.Selected).Select(a => a.ID).ToArray();
             // Setting ToSend keeps this entry out of the pending-entry filters, which match only
@@ -279,9 +279,9 @@ namespace Lanvelio.ViewModels
 
                         // Cancella il vecchio ingresso
                         BlobCache.ForcedDateTimeKind = DateTimeKind.Local;
-                        var blobCache = BlobCache.Secure.GetAllObjects<CareItem>().Wait();
+                        var cachedItems = BlobCache.Secure.GetAllObjects<CareItem>().Wait();
 
-                        foreach (var cItem in blobCache)
+                        foreach (var cItem in cachedItems)
                         {
                             if (cItem.PatientID == PatientInfo.ID
                                 && cItem.AddressID == PatientInfo.SelectedAddress.ID

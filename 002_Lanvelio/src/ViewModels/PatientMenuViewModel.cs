@@ -144,9 +144,9 @@ namespace Lanvelio.ViewModels
         {
             // The parameter is expected to be the RadCalendar itself; anything else gives a null
             // reference on the next line.
-            var scheduler = par as RadCalendar;
-            scheduler.TrySetViewMode(CalendarViewMode.Week);
-            scheduler.TodayCellStyle = new CalendarCellStyle
+            var calendar = par as RadCalendar;
+            calendar.TrySetViewMode(CalendarViewMode.Week);
+            calendar.TodayCellStyle = new CalendarCellStyle
             {
                 BackgroundColor = Color.FromHex("#FFFFFF"),
                 TextColor = Color.FromHex("#1089A4"),

@@ -21,11 +21,11 @@ namespace Lanvelio.Services.Galvano
     public class GalvanoService : IGalvanoRestService
     {
 
-        readonly IConnectivityService ConnectivityService;
+        readonly IConnectivityService _connectivityService;
 
         public GalvanoService(IConnectivityService connectivityService)
         {
-            ConnectivityService = connectivityService;
+            _connectivityService = connectivityService;
         }
 
         /// <summary>
@@ -38,11 +38,11 @@ namespace Lanvelio.Services.Galvano
         {
             get
             {
-                string Credentials = String.Format("{0}:{1}", App.Username, App.Password);
+                string credentials = string.Format("{0}:{1}", App.Username, App.Password);
 
-                byte[] toBase64 = Encoding.UTF8.GetBytes(Credentials);
+                byte[] toBase64 = Encoding.UTF8.GetBytes(credentials);
 
-                String encodedCredentials = Convert.ToBase64String(toBase64);
+                string encodedCredentials = Convert.ToBase64String(toBase64);
                 var client = new HttpClient
                 {
                     BaseAddress = new Uri(App.Url),
@@ -62,10 +62,10 @@ namespace Lanvelio.Services.Galvano
             get
             {
 
-                string Credentials = String.Format("{0}:{1}", App.Username, App.Password);
-                byte[] toBase64 = Encoding.UTF8.GetBytes(Credentials);
+                string credentials = string.Format("{0}:{1}", App.Username, App.Password);
+                byte[] toBase64 = Encoding.UTF8.GetBytes(credentials);
 
-                String encodedCredentials = Convert.ToBase64String(toBase64);
+                string encodedCredentials = Convert.ToBase64String(toBase64);
                 var client = new HttpClient
                 {
                     BaseAddress = new Uri(App.Url),
@@ -86,7 +86,7 @@ namespace Lanvelio.Services.Galvano
                 // A missing or unreadable "host" entry falls back to the built-in default host.
                 return await BlobCache.Secure.GetObject<string>("host");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return "https://www.carehost.example";
             }
@@ -99,7 +99,7 @@ namespace Lanvelio.Services.Galvano
             {
                 return await BlobCache.Secure.GetLoginAsync(host);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return new LoginInfo(string.Empty, string.Empty);
             }
@@ -113,7 +113,7 @@ namespace Lanvelio.Services.Galvano
         public async Task<bool> Authenticate()
         {
             // Offline, or has account info, so try to load it
-            if (!ConnectivityService.IsConnected())
+            if (!_connectivityService.IsConnected())
             {
                 try
                 {
@@ -135,7 +135,7 @@ namespace Lanvelio.Services.Galvano
                 return await Service.Authenticate();
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -155,7 +155,7 @@ namespace Lanvelio.Services.Galvano
         public async Task<List<string>> Applications()
         {
             // if connected retrieve a fresh set of applications
-            if (ConnectivityService.IsConnected())
+            if (_connectivityService.IsConnected())
             {
                 try
                 {
@@ -218,7 +218,7 @@ namespace Lanvelio.Services.Galvano
                     return JsonConvert.DeserializeObject<Message>(await response.Content.ReadAsStringAsync());
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             // Any failure or non-success status yields an empty Message rather than null.
@@ -228,7 +228,7 @@ namespace Lanvelio.Services.Galvano
         public async Task<List<Patient>> GetPatients()
         {
             // if connected retrieve a fresh set of patients
-            if (ConnectivityService.IsConnected())
+            if (_connectivityService.IsConnected())
             {
                 try
                 {
@@ -253,7 +253,7 @@ namespace Lanvelio.Services.Galvano
         public async Task<List<Patient>> GetPatientsFast()
         {
             // if connected retrieve a fresh set of patients
-            if (ConnectivityService.IsConnected())
+            if (_connectivityService.IsConnected())
             {
                 // A cached list is returned even while online. The server is asked only when
                 // "patients" is missing, and that result is then cached.
@@ -270,19 +270,19 @@ namespace Lanvelio.Services.Galvano
         {
             // ForcedDateTimeKind is a process-wide setting. It is set to Local before every care
             // read or write so that DateTime values round-trip with the same kind.
-            BlobCache.ForcedDateTimeKind = System.DateTimeKind.Local;
+            BlobCache.ForcedDateTimeKind = DateTimeKind.Local;
             return await BlobCache.Secure.GetAllObjects<CareItem>() as List<CareItem>;
         }
 
         public async Task SaveCare(CareItem item)
         {
-            if (ConnectivityService.IsConnected())
+            if (_connectivityService.IsConnected())
             {
                 await Service.SaveCare(item);
             }
             else
             {
-                BlobCache.ForcedDateTimeKind = System.DateTimeKind.Local;
+                BlobCache.ForcedDateTimeKind = DateTimeKind.Local;
                 // Care items are keyed by GetKey(), so saving an item with an existing key
                 // overwrites the earlier entry.
                 await BlobCache.Secure.InsertObject(item.GetKey(), item);
@@ -292,9 +292,9 @@ namespace Lanvelio.Services.Galvano
         public async Task SaveCares()
         {
             // Save Care Item -- ToSend
-            if (ConnectivityService.IsConnected())
+            if (_connectivityService.IsConnected())
             {
-                BlobCache.ForcedDateTimeKind = System.DateTimeKind.Local;
+                BlobCache.ForcedDateTimeKind = DateTimeKind.Local;
                 // Each care leaves the cache only once the server has taken it; a failed save ends
                 // the sending with its exception and leaves that care and the rest cached.
                 foreach (CareItem item in await BlobCache.Secure.GetAllObjects<CareItem>())
